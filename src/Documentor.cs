@@ -43,8 +43,7 @@ namespace Reflector
 
             this.cutButton = new MenuItem("Cu&t", new EventHandler(Cut_Click), Shortcut.CtrlX);
             this.copyButton = new MenuItem("&Copy", new EventHandler(Copy_Click), Shortcut.CtrlC);
-            // Ctrl+P is the shortcut here, not Ctrl+V.
-            this.pasteButton = new MenuItem("&Paste", new EventHandler(Paste_Click), Shortcut.CtrlP);
+            this.pasteButton = new MenuItem("&Paste", new EventHandler(Paste_Click), Shortcut.CtrlV);
 
             this.editor.ContextMenu = new ContextMenu();
             this.editor.ContextMenu.MenuItems.Add(this.cutButton);
@@ -95,7 +94,7 @@ namespace Reflector
             this.editor.SelectedText = "<list type=\"table\">" + Environment.NewLine +
                                        "<listheader><term>Items</term><description>Descriptions</description></listheader>" + Environment.NewLine +
                                        "<item><term>Item1</term><description>Your Description</description></item>" + Environment.NewLine +
-                                       "<item><term>Item1</term><description>Your Description</description></item>" + Environment.NewLine +
+                                       "<item><term>Item2</term><description>Your Description</description></item>" + Environment.NewLine +
                                        "</list>";
         }
 
@@ -155,8 +154,8 @@ namespace Reflector
             this.cutButton.Enabled = this.editor.SelectedText.Length > 0;
             this.copyButton.Enabled = this.editor.SelectedText.Length > 0;
             // Getting the clipboard can throw if another process holds it open; nothing here
-            // catches that.
-            this.pasteButton.Enabled = Clipboard.GetDataObject().GetDataPresent(typeof(string));
+            // catches that. An empty clipboard holds no text and leaves Paste disabled.
+            this.pasteButton.Enabled = Clipboard.ContainsText();
         }
 
         void Cut_Click(object sender, EventArgs e)

@@ -1,15 +1,16 @@
 using System;
+using System.Diagnostics;
 
 namespace Reflector
 {
     class ExceptionManager
     {
         /// <summary>
-        /// Rethrows the exception it is given, so the caller's flow is always interrupted.
+        /// Reports the exception it is given as a trace line and returns, so the caller goes on.
         /// </summary>
         public static void SendException(Exception exception)
         {
-            throw exception;
+            Trace.WriteLine(exception.ToString());
         }
     }
 }

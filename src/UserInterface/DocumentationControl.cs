@@ -407,7 +407,7 @@ namespace Reflector.UserInterface
 
 			/// <summary>
 			/// A list whose type is missing or not one of these three renders nothing. Bullet and
-			/// numbered lists output only the term of each item.
+			/// numbered lists output the term and then the description of each item.
 			/// </summary>
 			private void List(XmlElement element)
 			{
@@ -448,7 +448,8 @@ namespace Reflector.UserInterface
 						this.writer.Write("<li>");
 						foreach (XmlElement termElement in itemElement.GetElementsByTagName("term"))
 							this.ApplyTemplates(termElement);
-
+						foreach (XmlElement descriptionElement in itemElement.GetElementsByTagName("description"))
+							this.ApplyTemplates(descriptionElement);
 						this.writer.Write("</li>");
 					}
 					this.writer.Write("</ul>");
@@ -460,7 +461,8 @@ namespace Reflector.UserInterface
 						this.writer.Write("<li>");
 						foreach (XmlElement termElement in itemElement.GetElementsByTagName("term"))
 							this.ApplyTemplates(termElement);
-
+						foreach (XmlElement descriptionElement in itemElement.GetElementsByTagName("description"))
+							this.ApplyTemplates(descriptionElement);
 						this.writer.Write("</li>");
 					}
 					this.writer.Write("</ol>");
