@@ -261,7 +261,6 @@ namespace Reflector.Reflection
 			if (assemblies != null)
 				if (memberKey.prefix != "N:")
 				{
-					string memberResolutionScope = memberKey.namespaceName.Length > 0 ? memberKey.namespaceName + "." + memberKey.type : memberKey.type;
 					string memberNameReference = memberKey.name + memberKey.parameters;
 
 					Type sourceType = null;
