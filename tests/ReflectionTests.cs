@@ -18,6 +18,14 @@ namespace Reflector.Tests
 		public event EventHandler Changed { add { } remove { } }
 	}
 
+	public class PartlyLoadedAssembly : Assembly
+	{
+		public override Type[] GetTypes()
+		{
+			throw new ReflectionTypeLoadException(new Type[] { typeof(Sample), null }, new Exception[] { new TypeLoadException() });
+		}
+	}
+
 	public class ReflectionTests
 	{
 		[Fact]
@@ -44,6 +52,7 @@ namespace Reflector.Tests
 				Assert.Equal(members[index], MemberKey.GetMemberInfo(keys[index], new Assembly[] { typeof(Sample).Assembly }));
 			}
 
+			Assert.Equal(typeof(Sample), MemberKey.GetMemberInfo("T:Reflector.Tests.Sample", new Assembly[] { new PartlyLoadedAssembly() }));
 			Assert.Equal("Swap", MemberKey.GetName(keys[1]));
 			Assert.Equal("Reflector.Tests.Sample.Swap(System.Int32&)", MemberKey.GetFullName(keys[1]));
 			Assert.Equal("Reflector.Tests.Sample.Run()", MemberKey.GetFullName("M:Reflector.Tests.Sample.Run"));

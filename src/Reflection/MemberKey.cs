@@ -157,12 +157,13 @@ namespace Reflector.Reflection
 
 			try
 			{
-				// If the assembly fails to load some types, the search finds nothing in that
-				// assembly and returns null.
+				// If the assembly fails to load some types, the search still covers the types
+				// that did load; the others stand as null entries.
 				loadedTypes = assembly.GetTypes();
 			}
-			catch (ReflectionTypeLoadException)
+			catch (ReflectionTypeLoadException ex)
 			{
+				loadedTypes = ex.Types;
 			}
 			catch (Exception ex)
 			{
@@ -170,7 +171,7 @@ namespace Reflector.Reflection
 			}
 
 			foreach (Type loadedType in loadedTypes)
-				if (loadedType.Name == typeName)
+				if (loadedType != null && loadedType.Name == typeName)
 				{
 					if (loadedType.DeclaringType != null)
 					{
